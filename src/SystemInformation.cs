@@ -81,7 +81,7 @@ namespace CheckSystemInformation
         /// <summary>
         /// sSubPath is deleted only if it is empty, since Directory.Delete without recursion throws
         /// on a non-empty folder. After that, the parent is removed too if it has no subfolders
-        /// left; the parent's files are not checked.
+        /// and no files left.
         /// </summary>
         public void RemoveRootFolder(string sSubPath)
         {
@@ -96,7 +96,7 @@ namespace CheckSystemInformation
             if (currentSubDir.Parent.Exists)
             {
                 DirectoryInfo[] allDirs = currentSubDir.Parent.GetDirectories();
-                if (allDirs.Length <= 0)
+                if (allDirs.Length <= 0 && currentSubDir.Parent.GetFiles().Length <= 0)
                 {
                     Directory.Delete(currentSubDir.Parent.FullName);
                 }
@@ -165,12 +165,17 @@ namespace CheckSystemInformation
                     Process[] procesArray = Process.GetProcessesByName("setup");
                     foreach (Process proces in procesArray)
                     {
-                        // Reading MainModule can throw for processes this one cannot inspect. Any
-                        // exception here ends the whole search through the catch.
-                        if (proces.MainModule.FileVersionInfo.ProductName.Equals("SOLVIMEX DVD Engine"))
+                        // A process that cannot be inspected, or has no product name, is skipped.
+                        try
                         {
-                            processId = proces.Id;
-                            break;
+                            if (proces.MainModule.FileVersionInfo.ProductName == "SOLVIMEX DVD Engine")
+                            {
+                                processId = proces.Id;
+                                break;
+                            }
+                        }
+                        catch (System.ComponentModel.Win32Exception)
+                        {
                         }
                     }
 
@@ -218,6 +223,7 @@ namespace CheckSystemInformation
             // Setup counts as finished only when the uninstall key exists and has an
             // UninstallString value. The value's content is never checked.
             object oPath = rk.GetValue("UninstallString");
+            rk.Close();
             if (oPath == null)
             {
                 return false;
@@ -260,12 +266,21 @@ namespace CheckSystemInformation
                 }
                 else
                 {
+                    // A process whose module cannot be read, or that has no product name, does not match.
+                    string sProductName = null;
+                    try
+                    {
+                        sProductName = p.MainModule.FileVersionInfo.ProductName;
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                    }
                     Trace.WriteLine("\n*******************\n" +
-                                    p.MainModule.FileVersionInfo.ProductName.ToString() +
+                                    sProductName +
                                     "\n" + productname +
                                     "\n*******************\n");
                     // This uses a case-sensitive substring match on the executable's ProductName.
-                    if (p.MainModule.FileVersionInfo.ProductName.Contains(productname))
+                    if ((sProductName ?? "").Contains(productname))
                     {
                         Trace.WriteLine("\n*******************\n" +
                                         "our app is running !" +
