@@ -1,6 +1,6 @@
 // Stand-in for WMI (System.Management), which Mono does not implement, with only the members the
-// vendor checks call. Win32_ComputerSystemProduct is read from the SMBIOS fields that Linux
-// publishes under /sys/class/dmi/id, or under the folder that WMI_DMI_PATH names.
+// vendor checks call. The Vendor of Win32_ComputerSystemProduct is read from the SMBIOS field
+// sys_vendor that Linux publishes under /sys/class/dmi/id, or under the folder that WMI_DMI_PATH names.
 using System.IO;
 using System.Linq;
 
@@ -34,14 +34,9 @@ namespace System.Management
             }
 
             string folder = Environment.GetEnvironmentVariable("WMI_DMI_PATH") ?? "/sys/class/dmi/id";
-            string[,] fields = { { "Vendor", "sys_vendor" }, { "Name", "product_name" }, { "Version", "product_version" } };
-            PropertyData[] properties = new PropertyData[fields.GetLength(0)];
-            for (int i = 0; i < properties.Length; i++)
-            {
-                string file = Path.Combine(folder, fields[i, 1]);
-                properties[i] = new PropertyData(fields[i, 0], File.Exists(file) ? File.ReadAllText(file).Trim() : null);
-            }
-            return new[] { new ManagementObject(properties) };
+            string file = Path.Combine(folder, "sys_vendor");
+            PropertyData vendor = new PropertyData("Vendor", File.Exists(file) ? File.ReadAllText(file).Trim() : null);
+            return new[] { new ManagementObject(new[] { vendor }) };
         }
     }
 
