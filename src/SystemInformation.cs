@@ -21,9 +21,9 @@ namespace CheckSystemInformation
             try{
                 foreach (ManagementObject mObject in mSearch.Get())
                 {
-                    foreach (PropertyData wmiProprerty in mObject.Properties)
+                    foreach (PropertyData wmiProperty in mObject.Properties)
                     {
-                        if (wmiProprerty != null && wmiProprerty.Name.ToUpper().CompareTo("VENDOR") == 0 && wmiProprerty.Value.ToString().ToUpper().Contains("SOLVIMEX"))
+                        if (wmiProperty != null && wmiProperty.Name.ToUpper().CompareTo("VENDOR") == 0 && wmiProperty.Value.ToString().ToUpper().Contains("SOLVIMEX"))
                         {
                             return true;
                         }
@@ -49,13 +49,13 @@ namespace CheckSystemInformation
             {
                 foreach (ManagementObject mObject in mSearch.Get())
                 {
-                    foreach (PropertyData wmiProprerty in mObject.Properties)
+                    foreach (PropertyData wmiProperty in mObject.Properties)
                     {
-                        if (wmiProprerty != null && wmiProprerty.Name.ToUpper().CompareTo("VENDOR") == 0)
+                        if (wmiProperty != null && wmiProperty.Name.ToUpper().CompareTo("VENDOR") == 0)
                         {
-                            if ((!string.IsNullOrEmpty(key1) && wmiProprerty.Value.ToString().ToUpper().Contains(key1.ToUpper())) ||
-                                (!string.IsNullOrEmpty(key2) && wmiProprerty.Value.ToString().ToUpper().Contains(key2.ToUpper())) ||
-                                (!string.IsNullOrEmpty(key3) && wmiProprerty.Value.ToString().ToUpper().Contains(key3.ToUpper())))
+                            if ((!string.IsNullOrEmpty(key1) && wmiProperty.Value.ToString().ToUpper().Contains(key1.ToUpper())) ||
+                                (!string.IsNullOrEmpty(key2) && wmiProperty.Value.ToString().ToUpper().Contains(key2.ToUpper())) ||
+                                (!string.IsNullOrEmpty(key3) && wmiProperty.Value.ToString().ToUpper().Contains(key3.ToUpper())))
                             {
                                 return true;
                             }
