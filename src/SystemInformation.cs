@@ -162,15 +162,15 @@ namespace CheckSystemInformation
                     int processId = -1;
                     // This short pause comes before the process list is read.
                     System.Threading.Thread.Sleep(300);
-                    Process[] procesArray = Process.GetProcessesByName("setup");
-                    foreach (Process proces in procesArray)
+                    Process[] processArray = Process.GetProcessesByName("setup");
+                    foreach (Process process in processArray)
                     {
                         // A process that cannot be inspected, or has no product name, is skipped.
                         try
                         {
-                            if (proces.MainModule.FileVersionInfo.ProductName == "SOLVIMEX DVD Engine")
+                            if (process.MainModule.FileVersionInfo.ProductName == "SOLVIMEX DVD Engine")
                             {
-                                processId = proces.Id;
+                                processId = process.Id;
                                 break;
                             }
                         }
